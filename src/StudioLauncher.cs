@@ -29,9 +29,9 @@ internal static class StudioLauncher
         string jh = Environment.GetEnvironmentVariable("JAVA_HOME");
         if (!string.IsNullOrWhiteSpace(jh))
         {
-            // Only whitespace is trimmed here. Surrounding quotes in JAVA_HOME stay and make this
-            // candidate miss.
-            candidates.Add(Path.Combine(jh.Trim(), "bin", "javaw.exe"));
+            // Quotes are trimmed as in the PATH loop below, since `set JAVA_HOME="C:\..."` keeps
+            // them in the value and Path.Combine would throw on them.
+            candidates.Add(Path.Combine(jh.Trim().Trim('"'), "bin", "javaw.exe"));
         }
 
         string pf = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
