@@ -62,18 +62,16 @@ internal static class StudioLauncher
             try
             {
                 string[] subs = Directory.GetDirectories(rootDir);
-                for (int i = 0; i < subs.Length; i++)
+                foreach (string sub in subs)
                 {
-                    string sub = subs[i];
                     candidates.Add(Path.Combine(sub, "bin", "javaw.exe"));
                     // An unreadable subfolder is skipped by the empty catch without abandoning the
                     // rest of its root.
                     try
                     {
                         string[] inner = Directory.GetDirectories(sub);
-                        for (int j = 0; j < inner.Length; j++)
+                        foreach (string innerSub in inner)
                         {
-                            string innerSub = inner[j];
                             candidates.Add(Path.Combine(innerSub, "bin", "javaw.exe"));
                             candidates.Add(Path.Combine(innerSub, "java-runtime-gamma", "bin", "javaw.exe"));
                             candidates.Add(Path.Combine(innerSub, "java-runtime-delta", "bin", "javaw.exe"));
@@ -103,9 +101,9 @@ internal static class StudioLauncher
                 // This is a recursive search. Any exception during it discards every result for
                 // this directory, because the array is never returned.
                 string[] found = Directory.GetFiles(ud, "javaw.exe", SearchOption.AllDirectories);
-                for (int i = 0; i < found.Length; i++)
+                foreach (string file in found)
                 {
-                    candidates.Add(found[i]);
+                    candidates.Add(file);
                 }
             }
             catch { }
